@@ -34,6 +34,55 @@ namespace ADuC7038Controls
         private ConfigurationSettings userCfgSettings;
 
         /// <summary>
+        /// Builds the control, connects it to the running CANoe and its environment variables, then
+        /// shows the offline state.
+        /// </summary>
+        public ADuC7038Downloader()
+        {
+            InitializeComponent();
+
+            // Monitor status fonts
+            fRegular = new Font(statusRichTextBox.Font, FontStyle.Regular);
+            fBold = new Font(statusRichTextBox.Font, FontStyle.Bold);
+            fItalic = new Font(statusRichTextBox.Font, FontStyle.Italic);
+
+            userCfgSettings = new ConfigurationSettings();
+
+            // Connect to CANoe and its measurement environment
+            CANoeApp = new CANoe.Application();
+            CANoeApp3 = CANoeApp;
+            CANoeMeasurement = CANoeApp.Measurement;
+            CANoeEnvironment = CANoeApp.Environment;
+
+            EnvSelectFile = CANoeEnvironment.GetVariable("EnvSelectFile");
+            EnvStartButton = CANoeEnvironment.GetVariable("EnvStartButton");
+            EnvFlashButton = CANoeEnvironment.GetVariable("EnvFlashButton");
+            EnvResetButton = CANoeEnvironment.GetVariable("EnvResetButton");
+            EnvRbiButton = CANoeEnvironment.GetVariable("EnvRbiButton");
+            EnvStartComplete = CANoeEnvironment.GetVariable("EnvStartComplete");
+            EnvFlashComplete = CANoeEnvironment.GetVariable("EnvFlashComplete");
+            EnvResetComplete = CANoeEnvironment.GetVariable("EnvResetComplete");
+            EnvStatusMonitorText = CANoeEnvironment.GetVariable("EnvStatusMonitorText");
+            EnvStatusMonitorBar = CANoeEnvironment.GetVariable("EnvStatusMonitorBar");
+            EnvMeasBaudRate = CANoeEnvironment.GetVariable("EnvMeasBaudRate");
+            EnvAutoReset = CANoeEnvironment.GetVariable("EnvAutoReset");
+            EnvCrcPage0Type = CANoeEnvironment.GetVariable("EnvCrcPage0Type");
+            EnvAssignNAD = CANoeEnvironment.GetVariable("EnvAssignNAD");
+            EnvErrorType = CANoeEnvironment.GetVariable("EnvErrorType");
+
+            // Hook up the handlers for what CANoe writes back
+            EnvStatusMonitorText.OnChange += EnvStatusMonitorText_OnChange;
+            EnvStatusMonitorBar.OnChange += EnvStatusMonitorBar_OnChange;
+            EnvStartComplete.OnChange += EnvStartComplete_OnChange;
+            EnvFlashComplete.OnChange += EnvFlashComplete_OnChange;
+            EnvResetComplete.OnChange += EnvResetComplete_OnChange;
+            EnvMeasBaudRate.OnChange += EnvMeasBaudRate_OnChange;
+            EnvErrorType.OnChange += EnvErrorType_OnChange;
+
+            ADuC7038DownloaderInit();
+        }
+
+        /// <summary>
         /// Entry point the MRU manager calls through IMRUFileClient; it uses the same path as the
         /// Browse button.
         /// </summary>
