@@ -214,6 +214,7 @@ namespace ADuC7038Controls
                 MessageBox.Show("Registry key 'csNAD' not initialised:\n" + e.Message);
 
             }
+            programSubkey.Close();
         }
 
         /// <summary>
@@ -236,6 +237,7 @@ namespace ADuC7038Controls
             programSubkey.SetValue("csAutoReset", userCfgSettings.AutoReset);
             programSubkey.SetValue("csPg0CrcType", userCfgSettings.Page0CrcType);
             programSubkey.SetValue("csNAD", userCfgSettings.AssignedNAD);
+            programSubkey.Close();
 
         }
 
@@ -285,9 +287,12 @@ namespace ADuC7038Controls
         {
 
             // Setting the combo text below fires TextChanged, and that enables the Start button.
+            Stream hexStream;
             if (hexOpenFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-                if(hexOpenFileDialog.OpenFile() != null)
+                if((hexStream = hexOpenFileDialog.OpenFile()) != null)
                 {
+                    // Opening only checks the file; CANoe reads it, so the stream is closed here.
+                    hexStream.Close();
                     DisplayFile(hexOpenFileDialog.FileName, selectComboBox, mruFileManager);
                     selectComboBox.Enabled = true;
                     selectComboBox.Text = hexOpenFileDialog.FileName;
@@ -583,6 +588,9 @@ namespace ADuC7038Controls
             int nValue = 0;
 
             nValue = (int)Value;
+            // The clear at the end fires this handler again with 0, which is no part ID.
+            if (nValue == 0)
+                return;
             bPartID = (byte)nValue;
 
             modeToolStripStatusLabel.Text = "Mode: Online";
@@ -673,6 +681,9 @@ namespace ADuC7038Controls
         {
             // Display monitored CANoe setup baud rate in LIN controller status bar
             int nValue = (int)Value;
+            // The clear below fires this handler again with 0, which is no baud rate.
+            if (nValue == 0)
+                return;
             baudToolStripStatusLabel.Text = "Baud Rate: " + nValue.ToString();
             EnvMeasBaudRate.Value = 0;
 

@@ -25,6 +25,7 @@ namespace ADuC7038Controls
 
             RegistryKey programSubkey = Registry.CurrentUser.CreateSubKey(registrySubkey);
             string[] fileNames = (string[])programSubkey.GetValue(fileListValue, new string[0]);
+            programSubkey.Close();
 
             // The client adds each new name back through Add, in stored order.
             foreach (string fileName in fileNames)

@@ -180,11 +180,12 @@ namespace ADuC7038Controls.Tests
                 Assert.Equal("42", Find<TextBox>(dlg, "actualNadTextBox").Text);
 
                 Find<CheckBox>(dlg, "autoResetCheckBox").Checked = false;
+                AssignNad(dlg, "43");
                 Find<Button>(dlg, "cfgOkButton").PerformClick();
             });
 
             Assert.Equal(new object[] { 1, 0 }, autoReset);
-            Assert.Equal(new object[] { 42, 42 }, nad);
+            Assert.Equal(new object[] { 42, 43 }, nad);
         }
 
         [Fact]
@@ -231,6 +232,7 @@ namespace ADuC7038Controls.Tests
         [Fact]
         public void StartConnectsAndShowsThePart()
         {
+            Write("EnvErrorType", 4);
             List<object> errorType = Hear("EnvErrorType");
             List<object> startButton = Hear("EnvStartButton");
             Find<ComboBox>(downloader, "selectComboBox").Text = "test.hex";
@@ -240,7 +242,7 @@ namespace ADuC7038Controls.Tests
             Assert.Equal(new object[] { 0 }, errorType);
             Assert.Equal(new object[] { 1 }, startButton);
             Assert.True(canoe.Measurement.Running);
-            Assert.Equal("", Monitor());
+            Assert.Equal("\nCANoe.LIN downloader - OK", Monitor());
 
             Write("EnvMeasBaudRate", 19200);
             Write("EnvStartComplete", 0x38);
@@ -248,7 +250,7 @@ namespace ADuC7038Controls.Tests
             Assert.Equal("Mode: Online", StatusLabel("modeToolStripStatusLabel"));
             Assert.Equal("Baud Rate: 19200", StatusLabel("baudToolStripStatusLabel"));
             Assert.Equal("Part ID: ADuC7038", StatusLabel("partToolStripStatusLabel"));
-            Assert.Equal("\nConnected to ADuC7038", Monitor());
+            Assert.Equal("\nCANoe.LIN downloader - OK\nConnected to ADuC7038", Monitor());
             Assert.True(Button("flashButton").Enabled);
             Assert.True(Button("resetButton").Enabled);
             Assert.True(Button("rbiButton").Enabled);

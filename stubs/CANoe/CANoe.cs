@@ -34,7 +34,7 @@ namespace CANoe
         public Application()
         {
             Measurement = new Measurement();
-            Environment = new Environment(this);
+            Environment = new Environment();
         }
 
         /// <summary>	Gets the measurement. </summary>
@@ -89,18 +89,11 @@ namespace CANoe
 
     public class Environment
     {
-        private Application application;
-
-        internal Environment(Application application)
-        {
-            this.application = application;
-        }
-
         /// <summary>	Gets the variable of the given name. </summary>
 
         public EnvironmentVariable GetVariable(string name)
         {
-            EnvironmentVariable variable = new EnvironmentVariable(application, name);
+            EnvironmentVariable variable = new EnvironmentVariable(name);
             Application.variables.Add(variable);
             return variable;
         }
@@ -110,16 +103,14 @@ namespace CANoe
 
     public class EnvironmentVariable
     {
-        private Application application;
         private string name;
 
-        internal EnvironmentVariable(Application application, string name)
+        internal EnvironmentVariable(string name)
         {
-            this.application = application;
             this.name = name;
         }
 
-        /// <summary>	Raised when another connection writes the variable. </summary>
+        /// <summary>	Raised on every connection's variable when a write changes the value. </summary>
 
         public event EnvironmentVariableChangeHandler OnChange;
 
@@ -134,10 +125,14 @@ namespace CANoe
             }
             set
             {
+                if (Equals(Value, value))
+                {
+                    return;
+                }
                 Application.values[name] = value;
                 foreach (EnvironmentVariable variable in Application.variables.ToArray())
                 {
-                    if (variable.name == name && variable.application != application && variable.OnChange != null)
+                    if (variable.name == name && variable.OnChange != null)
                     {
                         variable.OnChange(value);
                     }
