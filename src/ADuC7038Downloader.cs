@@ -772,7 +772,7 @@ namespace ADuC7038Controls
 
         #endregion
 
-        #region URCA Generated Code
+        #region Component Designer generated code
 
         private System.Drawing.Font fRegular;
         private System.Drawing.Font fBold;
