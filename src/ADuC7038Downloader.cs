@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Text;
 using System.Drawing;
 using System.ComponentModel;
 using System.Threading;
@@ -129,8 +128,7 @@ namespace ADuC7038Controls
         private void RestoreUserSettings()
         {
 
-            RegistryKey localMachineLevel = Registry.CurrentUser;
-            RegistryKey programSubkey = localMachineLevel.CreateSubKey(registryPath);
+            RegistryKey programSubkey = Registry.CurrentUser.CreateSubKey(registryPath);
 
 
             //Get the results stored from last time you ran the app and used them as defaults
@@ -223,8 +221,7 @@ namespace ADuC7038Controls
         /// </summary>
         private void SaveUserSettings()
         {
-            RegistryKey localMachineLevel = Registry.CurrentUser;
-            RegistryKey programSubkey = localMachineLevel.CreateSubKey(registryPath);
+            RegistryKey programSubkey = Registry.CurrentUser.CreateSubKey(registryPath);
 
             //Store the file in the Combo Box
             programSubkey.SetValue("HexOpenIndex", selectComboBox.SelectedIndex);
@@ -299,8 +296,7 @@ namespace ADuC7038Controls
                 }
                 else
                 {
-                    StringBuilder sError = new StringBuilder("\nError opening file: " + hexOpenFileDialog.FileName);
-                    DisplayColorText(sError.ToString(), fItalic, Color.Red);
+                    DisplayColorText("\nError opening file: " + hexOpenFileDialog.FileName, fItalic, Color.Red);
                 }
 
         }
@@ -585,9 +581,7 @@ namespace ADuC7038Controls
         private void EnvStartComplete_OnChange(object Value)
         {
             // Read the connected part ID from the Start complete value
-            int nValue = 0;
-
-            nValue = (int)Value;
+            int nValue = (int)Value;
             // The clear at the end fires this handler again with 0, which is no part ID.
             if (nValue == 0)
                 return;
@@ -596,8 +590,7 @@ namespace ADuC7038Controls
             modeToolStripStatusLabel.Text = "Mode: Online";
             partToolStripStatusLabel.Text = "Part ID: ADuC70" + bPartID.ToString("X");
 
-            StringBuilder sError = new StringBuilder("\nConnected to ADuC70" + bPartID.ToString("X"));
-            DisplayColorText(sError.ToString(), fRegular, Color.Green);
+            DisplayColorText("\nConnected to ADuC70" + bPartID.ToString("X"), fRegular, Color.Green);
 
             startButton.Text = "Start";
             flashButton.Text = "Flash";
@@ -623,8 +616,7 @@ namespace ADuC7038Controls
             if ((int)EnvFlashComplete.Value == 1)
             {
 
-                StringBuilder sError = new StringBuilder("\nSuccessfully Erased, Programmed & Verified ADuC70" + bPartID.ToString("X"));
-                DisplayColorText(sError.ToString(), fRegular, Color.Green);
+                DisplayColorText("\nSuccessfully Erased, Programmed & Verified ADuC70" + bPartID.ToString("X"), fRegular, Color.Green);
                 DisplayColorText("\n----", fRegular, Color.Black);
 
                 configurationButton.Enabled = true;
@@ -652,8 +644,7 @@ namespace ADuC7038Controls
             if ((int)EnvResetComplete.Value == 1)
             {
 
-                StringBuilder sError = new StringBuilder("\n\tADuC70" + bPartID.ToString("X") + " reset OK");
-                DisplayColorText(sError.ToString(), fRegular, Color.Green);
+                DisplayColorText("\n\tADuC70" + bPartID.ToString("X") + " reset OK", fRegular, Color.Green);
                 DisplayColorText("\n\nWith nTRST low, pulse H/W reset & click 'Start' to reconnect with the device...", fRegular, Color.Black);
 
                 statusProgressBar.Value = 0;

@@ -87,17 +87,16 @@ namespace ADuC7038Controls
             }
             set
             {
-                ConfigurationSettings settings = value;
-                autoclearCheckBox.Checked = settings.AutoClear;
-                colorReportCheckBox.Checked = settings.ColorReporting;
-                autoResetCheckBox.Checked = settings.AutoReset;
+                autoclearCheckBox.Checked = value.AutoClear;
+                colorReportCheckBox.Checked = value.ColorReporting;
+                autoResetCheckBox.Checked = value.AutoReset;
 
                 int index = 0;
                 // Only the button at the matching index is checked. An index outside 0 to 2 checks
                 // none, and the previous selection stays.
                 foreach (RadioButton radioButton in pg0CrcGroupBox.Controls)
                 {
-                    if (index == settings.Page0CrcType)
+                    if (index == value.Page0CrcType)
                     {
                         radioButton.Checked = true;
                     }
@@ -106,7 +105,7 @@ namespace ADuC7038Controls
 
                 // This always writes a number, so a default of 0 shows as "0" and is read back as
                 // 0 by the getter.
-                actualNadTextBox.Text = settings.AssignedNAD.ToString();
+                actualNadTextBox.Text = value.AssignedNAD.ToString();
             }
         }
 
